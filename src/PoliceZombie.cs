@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class PoliceZombie : Enemy
+{
+	protected override void Start()
+	{
+		prefabName = "PoliceZombie";
+	}
+
+	void OnEnable()
+	{
+		scoreByKill = 48f;
+		speed = 0.3f * levelControl.speedBoost;
+		savedSpeed = speed;
+		maxHealth = 120f * levelControl.levelBoost;
+		health = maxHealth;
+
+		healthBar.size = 1;
+		healthBar.gameObject.SetActive(false);
+
+		isBeingKilled = false;
+		GetComponent<BoxCollider2D>().enabled = true;
+
+		animator.SetFloat("OffsetCycle", Random.Range(-1f, 1f));
+		animator.SetFloat("Speed", 0.5f + (GameManager.Instance.playingLevel - 1) * 0.008f);
+	}
+	
+	// Update is called once per frame
+	void Update()
+	{
+		Move();
+	}
+	
+	protected override void Move()
+	{
+		transform.Translate(GetDirection() * speed * Time.deltaTime, Space.World);
+	}
+	
+	public override void Damage(float loss)
+	{
+		health -= loss;
+		healthBar.size = health / maxHealth;
+	}
+}
