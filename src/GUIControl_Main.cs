@@ -201,7 +201,7 @@ public class GUIControl_Main : MonoBehaviour {
                 else
                     MoveToStartPanel();
             } else if (Input.GetKeyDown(KeyCode.Escape) && (gameManager.stageMode == GameManager.StageMode.clearScore ||
-                gameManager.stageMode == GameManager.StageMode.clearScore)) {
+                gameManager.stageMode == GameManager.StageMode.failScore)) {
                 MoveToStagePanel();
             }
         }
@@ -726,9 +726,9 @@ public class GUIControl_Main : MonoBehaviour {
         // before it is copied to the content.
         GameObject targetPosition = new GameObject("ScaleForm");
 
-        // nextLevel is 1-based and indexes the 60-entry position table, so it must be 1..60 or
-        // this throws.
-        Vector3 activeLevelPos = levelPosition[gameManager.gameData.nextLevel - 1];
+        // nextLevel is 1-based and indexes the 60-entry position table; it is 61 once every
+        // level is cleared, and then the map centres on level 60.
+        Vector3 activeLevelPos = levelPosition[Mathf.Min(gameManager.gameData.nextLevel, 60) - 1];
         Vector3 stagePos;
         float yPos = activeLevelPos.y;
         // This centres the map on the next stage, with the content's y clamped to -640..-8000.
