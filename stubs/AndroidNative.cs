@@ -5,6 +5,7 @@
 // (PayNextPurchase, visible to the tests alone) has made the next purchase paid.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnionAssets.FLE;
 
 namespace UnionAssets.FLE
@@ -166,11 +167,7 @@ public class GooglePlayManager
 
     public void ShowLeaderBoardsUI()
     {
-        Console.WriteLine("leaderboards:");
-        foreach (KeyValuePair<string, long> entry in scores)
-        {
-            Console.WriteLine("  " + entry.Key + ": " + entry.Value);
-        }
+        Console.WriteLine("leaderboards: " + string.Join(", ", scores.Select(entry => entry.Key + " " + entry.Value)));
     }
 
     public void ShowAchievementsUI()

@@ -21,14 +21,10 @@ public static class SavedGamesService
     {
         string[] files = Directory.Exists(Folder) ? Directory.GetFiles(Folder, "snapshot_*.dat") : new string[0];
         Array.Sort(files);
-        Console.WriteLine("saved games: " + files.Length + " snapshots");
-        foreach (string file in files)
-        {
-            Console.WriteLine("  " + Path.GetFileName(file));
-        }
+        Console.WriteLine("saved games: " + string.Join(", ", Array.ConvertAll(files, Path.GetFileName))
+            + (files.Length > 0 ? "; picked " + Path.GetFileName(files[files.Length - 1]) : "; none"));
         if (files.Length > 0)
         {
-            Console.WriteLine("saved games: picked " + Path.GetFileName(files[files.Length - 1]));
             onPicked(File.ReadAllBytes(files[files.Length - 1]));
         }
     }

@@ -63,15 +63,6 @@ namespace UnityEngine.UI
     }
 }
 
-namespace UnityEngine.SceneManagement
-{
-    public static class SceneManager
-    {
-        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
-    }
-}
+namespace UnityEngine.SceneManagement { public static class SceneManager { } }
 
-namespace UnityEngine.SocialPlatforms
-{
-    public interface ISocialPlatform { }
-}
+namespace UnityEngine.SocialPlatforms { public interface ISocialPlatform { } }
