@@ -42,7 +42,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = original as GameObject ?? (original as Component).gameObject;
+            GameObject source = original as GameObject;
             var map = new Dictionary<Object, Object>();
             GameObject copy = source.CloneTree(map);
             copy.name = source.name + "(Clone)";
@@ -77,13 +77,12 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            GameObject go = obj as GameObject ?? (obj as Component).gameObject;
-            Host.destroyQueue.Add(go);
+            Host.destroyQueue.Add((GameObject)obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
         {
-            (target as GameObject ?? (target as Component).gameObject).dontDestroy = true;
+            ((GameObject)target).dontDestroy = true;
         }
 
         public static Object FindObjectOfType(Type type)
