@@ -118,6 +118,7 @@ public class PlayTests
             game.Run("click " + Items + "BombButton");
             Assert.All(zombies, z => Assert.True(z.GetComponent<Enemy>().isBeingKilled));
             Assert.Equal(0, (int)game.Data.itemInfo[1].number);
+            Assert.False(game.Active(Items + "BombButton/Badge"));
             Assert.True(game.Active(Items + "BombButton/Cooldown"));
             Assert.False(game.Find(Items + "BombButton").GetComponent<Button>().interactable);
             Assert.Equal(zombies.Length, (int)game.Manager.numOfKilledZombies);
@@ -128,6 +129,7 @@ public class PlayTests
             Assert.True(game.Find("Canvas/InGameUI/HeartPanel/ExtraHearts").GetComponent<Text>().enabled);
 
             game.Run("wait 3", "click " + Items + "MeatButton");
+            Assert.False(game.Active(Items + "MeatButton/Badge"));
             GameObject stopped = game.Zombies()[0];
             Assert.Equal(0f, (float)stopped.GetComponent<Enemy>().speed);
             Assert.Equal(1, stopped.GetComponent<Animator>().GetInteger("AnimState"));

@@ -82,7 +82,7 @@ public class StartAndMenuTests
             game.Manager.UpdateItemCoins(-400);
             game.Run("click " + panel + "CloudDownloadButton");
             Assert.Equal(500, (int)game.Data.coins);
-            Assert.Equal(Constants.MAIN_SCENE, Host.SceneName);
+            Assert.Equal(2, game.Output.Split("scene: " + Constants.MAIN_SCENE).Length - 1);
             game.Run("click Canvas/StartPanel/StartButton");
             Assert.Equal("500", game.Text("Canvas/StagePanel/Wallet/Coins"));
         }
@@ -138,6 +138,10 @@ public class StartAndMenuTests
             Assert.True(game.Active("Canvas/StartPanel/FreeGemsModal"));
             game.Run("click Canvas/StartPanel/FreeGemsModal/FreeGemsPanel/ExitButton", "wait 0.4");
             Assert.False(game.Active("Canvas/StartPanel/FreeGemsModal"));
+
+            game.Quit();
+            game.Start();
+            Assert.False(game.Active("Canvas/StartPanel/FreeGemsButton"));
         }
     }
 
