@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public override string ToString() { return string.Format("({0:0.00}, {1:0.00})", x, y); }
     }
 
     public struct Vector3
@@ -96,7 +94,7 @@ namespace UnityEngine
         public static float timeScale = 1;
 
         /// <summary>Scaled game time since the host started, in seconds.</summary>
-        public static double time;
+        internal static double time;
 
         public static float deltaTime { get { return Host.Step * timeScale; } }
     }
