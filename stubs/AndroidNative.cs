@@ -12,7 +12,6 @@ namespace UnionAssets.FLE
 {
     public class CEvent
     {
-        public string name;
         public object data;
     }
 }
@@ -121,7 +120,7 @@ public class AndroidInAppPurchaseManager
         {
             foreach (Action<CEvent> handler in handlers.ToArray())
             {
-                handler(new CEvent { name = eventName, data = result });
+                handler(new CEvent { data = result });
             }
         }
     }

@@ -65,7 +65,6 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Vector3 center;
         public Vector3 size;
 
         public Vector3 extents { get { return size * 0.5f; } }
@@ -166,7 +165,7 @@ namespace UnityEngine
 
         public static Camera main { get { return mainCamera; } }
 
-        public float orthographicSize = 5;
+        private const float orthographicSize = 5;
 
         private float HalfWidth { get { return orthographicSize * Screen.width / Screen.height; } }
 

@@ -455,7 +455,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                return new Bounds { center = transform.position, size = new Vector3(size.x * s.x, size.y * s.y, 0) };
+                return new Bounds { size = new Vector3(size.x * s.x, size.y * s.y, 0) };
             }
         }
     }
@@ -463,7 +463,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Color color = Color.white;
-        public Sprite sprite;
     }
 
     public class Animator : Behaviour
@@ -476,7 +475,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
 
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) ? (float)v : 0f; }
         public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) ? (int)v : 0; }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
     }
