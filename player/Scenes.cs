@@ -24,7 +24,7 @@ SocialCon SocialCon
 SavedGameCon SavedGameCon
 Canvas GUIControl_Main startPanel=Canvas/StartPanel stagePanel=Canvas/StagePanel scorePanel=Canvas/ScorePanel
  StartPanel
-  Title Text ""ZOMBIE CRUNCH""
+  Title Text
   StartButton Button
   CreditsButton Button
   SettingsButton Button
