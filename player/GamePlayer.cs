@@ -149,6 +149,10 @@ public class GamePlayer
                 Scrollbar bar = (Scrollbar)c;
                 screen.Append(" size=" + bar.size.ToString("0.00") + " value=" + bar.value.ToString("0.00"));
             }
+            else if (c is RectTransform)
+            {
+                screen.Append(" anchored at " + (Vector3)((RectTransform)c).anchoredPosition);
+            }
             else if (c is SpriteRenderer)
             {
                 screen.Append(" at " + go.transform.position).Append(((SpriteRenderer)c).enabled ? "" : " (hidden)");

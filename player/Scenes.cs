@@ -12,7 +12,8 @@ public static class Scenes
 {
     // One object a line, one space of indent a level: [~]Name (~ starts inactive), then
     // components, #Tag, @x,y (local position), member=value (a path from a root for a reference)
-    // and a "text" for the Text.
+    // and a "text" for the Text. The credits Canvas has Unity's scale for a canvas whose 1280
+    // units span the camera's 10 world units.
     private static readonly Dictionary<string, string> specs = new Dictionary<string, string>
     {
         [Constants.MAIN_SCENE] = @"
@@ -184,7 +185,7 @@ Canvas
  Loading Text ""Loading...""",
 
         [Constants.CREDITS_SCENE] = @"
-Canvas GUIControl_Credits creditsPanel=Canvas/CreditsPanel
+Canvas GUIControl_Credits creditsPanel=Canvas/CreditsPanel localScale=0.0078125,0.0078125
  CreditsPanel
   Title Text ""CREDITS""
   ScrollView
@@ -334,6 +335,10 @@ LevelButton
             else if (type == typeof(Vector2))
             {
                 v = (Vector2)Vector(value);
+            }
+            else if (type == typeof(Vector3))
+            {
+                v = Vector(value);
             }
             else
             {

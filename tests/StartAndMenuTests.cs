@@ -154,11 +154,13 @@ public class StartAndMenuTests
             Assert.Equal(Constants.CREDITS_SCENE, Host.SceneName);
             var content = game.Find("Canvas/CreditsPanel/ScrollView/Content").GetComponent<RectTransform>();
             game.Run("wait 10");
-            Assert.Equal(2f, content.anchoredPosition.y, 1);
+            Assert.InRange(content.anchoredPosition.y, 256f, 262f);
 
-            content.anchoredPosition = new Vector2(0, 992f);
+            game.Run("wait 30");
+            float stop = content.anchoredPosition.y;
+            Assert.InRange(stop, 992.9f, 993.8f);
             game.Run("wait 10");
-            Assert.InRange(content.anchoredPosition.y, 992.9f, 993f);
+            Assert.Equal(stop, content.anchoredPosition.y);
 
             game.Run("click Canvas/CreditsPanel/BackButton", "wait 1.1");
             Assert.Equal(Constants.MAIN_SCENE, Host.SceneName);

@@ -283,10 +283,29 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return children[index]; }
 
+        /// <summary>World position: the parent's world position plus the local position times the parents' scale.</summary>
         public Vector3 position
         {
-            get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
-            set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
+            get
+            {
+                if (parentTransform == null)
+                {
+                    return localPosition;
+                }
+                Vector3 s = parentTransform.lossyScale;
+                return parentTransform.position + new Vector3(localPosition.x * s.x, localPosition.y * s.y, localPosition.z);
+            }
+            set
+            {
+                if (parentTransform == null)
+                {
+                    localPosition = value;
+                    return;
+                }
+                Vector3 s = parentTransform.lossyScale;
+                Vector3 d = value - parentTransform.position;
+                localPosition = new Vector3(d.x / s.x, d.y / s.y, d.z);
+            }
         }
 
         internal Vector3 lossyScale
@@ -321,9 +340,10 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Moves by translation in world units; with no rotation, Space.Self and Space.World move alike.</summary>
         public void Translate(Vector3 translation, Space relativeTo)
         {
-            localPosition = localPosition + translation;
+            position = position + translation;
         }
     }
 
