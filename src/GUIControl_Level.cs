@@ -401,8 +401,10 @@ public class GUIControl_Level : MonoBehaviour
 		// time that is still running.
 		yield return new WaitForSeconds (.3f);
 		// The game is paused only after the 0.3 second open animation, so the panel can slide in
-		// before time stops.
-		gameManager.Pause ();
+		// before time stops, and not if the panel was closed meanwhile.
+		if (!pauseAnim.GetBool ("isHidden")) {
+			gameManager.Pause ();
+		}
 	}
 	
 	//일시정지 종료

@@ -227,6 +227,9 @@ public class PlayTests
             game.Run("click " + panel + "ResumeButton", "wait 0.4");
             Assert.Equal(1f, Time.timeScale);
             Assert.False(game.Active("Canvas/InGameUI/PauseModal"));
+            game.Run("click Canvas/InGameUI/PauseButton", "wait 0.1", "click " + panel + "ResumeButton", "wait 0.5");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(game.Active("Canvas/InGameUI/PauseModal"));
 
             game.Run("pause", "wait 0.4");
             Assert.Equal(0f, Time.timeScale);
