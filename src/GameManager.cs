@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Security.Cryptography;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using System.Xml.Serialization;
@@ -164,11 +165,8 @@ public class GameManager : MonoBehaviour
 
     private void InitGameData()
     {
-        if (File.Exists(Application.persistentDataPath + "/gamedata.dat"))
-        {
-            GameDataLoad();
-        }
-        else
+        // A save that can't be read starts a new game, and the next save replaces it.
+        if (!GameDataLoad())
         {
             this.gameData.coins = 0;
             this.gameData.jewel = 0;
@@ -344,19 +342,40 @@ public class GameManager : MonoBehaviour
         BinaryFormatter bf = new BinaryFormatter();
         FileStream file = File.Create(Application.persistentDataPath + "/gamedata.dat");
 
-        bf.Serialize(file, this.gameData);
-        file.Close();
+        try
+        {
+            bf.Serialize(file, this.gameData);
+        }
+        finally
+        {
+            file.Close();
+        }
     }
 
-    public void GameDataLoad()
+    /// <summary>
+    /// Reads the save into gameData. It is false, and gameData is left as it was, when there is no
+    /// save or it can't be read (cut short or damaged).
+    /// </summary>
+    public bool GameDataLoad()
     {
         if (File.Exists(Application.persistentDataPath + "/gamedata.dat"))
         {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.Open(Application.persistentDataPath + "/gamedata.dat", FileMode.Open);
 
-            GameData data = (GameData)bf.Deserialize(file);
-            file.Close();
+            GameData data;
+            try
+            {
+                data = (GameData)bf.Deserialize(file);
+            }
+            catch (SerializationException)
+            {
+                return false;
+            }
+            finally
+            {
+                file.Close();
+            }
 
             this.gameData.coins = data.coins;
             this.gameData.jewel = data.jewel;
@@ -387,7 +406,9 @@ public class GameManager : MonoBehaviour
 
                 this.gameData.itemInfo[i] = item;
             }
+            return true;
         }
+        return false;
     }
 
     public void LoadingScene(string sceneName)

@@ -39,6 +39,13 @@ public class RulesTests
             Assert.Equal(6, data.levelList[5].level);
             Assert.Equal(new[] { 9, 2, 3, 4 }, data.itemInfo.Select(i => i.itemType == Item.ItemType.touch ? (int)i.level : (int)i.number));
             Assert.Equal("Meat", data.itemInfo[3].itemName);
+
+            string file = System.IO.Path.Combine(game.SavePath, "gamedata.dat");
+            System.IO.File.WriteAllBytes(file, System.IO.File.ReadAllBytes(file).Take(300).ToArray());
+            game.Start();
+            Assert.Equal(1, game.Data.nextLevel);
+            Assert.True(game.Data.levelList[0].active);
+            game.Manager.GameDataSave();
         }
     }
 
