@@ -5,6 +5,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 
 using Random = UnityEngine.Random;
@@ -328,12 +329,12 @@ public class LevelControl : MonoBehaviour
 
     private float toFloatZeroIfNull(string value)
     {
-        return value == null ? 0 : float.Parse(value);
+        return value == null ? 0 : float.Parse(value, CultureInfo.InvariantCulture);
     }
 
     private float toFloatOneIfNull(string value)
     {
-        return value == null ? 1 : float.Parse(value);
+        return value == null ? 1 : float.Parse(value, CultureInfo.InvariantCulture);
     }
 
     private int toIntOneIfNull(string value)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -116,22 +117,33 @@ public class RulesTests
     [Fact]
     public void SpawnsFollowTheLevelsWeights()
     {
-        using (var game = new TestGame())
+        // On a device whose locale writes decimals with a comma the tables still read as written.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
         {
-            game.Data.levelList[5].active = true;
-            game.Data.nextLevel = 6;
-            game.Manager.GameDataSave();
-            game.Start();
-            game.Play(6);
-            LevelControl level = (LevelControl)UnityEngine.Object.FindObjectOfType(typeof(LevelControl));
-            for (int i = 0; i < 300; i++)
+            using (var game = new TestGame())
             {
-                level.SpawnBoss();
+                game.Data.levelList[5].active = true;
+                game.Data.nextLevel = 6;
+                game.Manager.GameDataSave();
+                game.Start();
+                game.Play(6);
+                LevelControl level = (LevelControl)UnityEngine.Object.FindObjectOfType(typeof(LevelControl));
+                for (int i = 0; i < 300; i++)
+                {
+                    level.SpawnBoss();
+                }
+                int boys = game.Zombies().Count(z => z.GetComponent<Enemy>() is BoyZombie);
+                int olds = game.Zombies().Count(z => z.GetComponent<Enemy>() is OldZombie);
+                Assert.Equal(300, boys + olds);
+                Assert.InRange(boys, 170, 230);
+                Assert.Equal(2.375f, level.spawnRate);
             }
-            int boys = game.Zombies().Count(z => z.GetComponent<Enemy>() is BoyZombie);
-            int olds = game.Zombies().Count(z => z.GetComponent<Enemy>() is OldZombie);
-            Assert.Equal(300, boys + olds);
-            Assert.InRange(boys, 170, 230);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
     }
 
