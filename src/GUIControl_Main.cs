@@ -746,6 +746,7 @@ public class GUIControl_Main : MonoBehaviour {
         // Child 0 of the scroll view is the content that holds the level buttons, so moving it
         // scrolls the map.
         scrollView.transform.GetChild(0).position = targetPosition.transform.position;
+        Destroy(targetPosition);
     }
 
     private void ShopButtonAction() {
