@@ -852,7 +852,7 @@ public class GUIControl_Main : MonoBehaviour {
             itemBuyButton.onClick.RemoveAllListeners();
             itemBuyButton.onClick.AddListener(() => TouchBuyButtonAction());
             itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
-            DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+            DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
             int level = gameManager.gameData.itemInfo[0].level;
             // Prices are indexed by level - 1, so the tap level must be at least 1 and within the
             // price table's length.
@@ -862,7 +862,7 @@ public class GUIControl_Main : MonoBehaviour {
 
     private void TouchBuyButtonAction() {
         //Zero if not exist
-        DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+        DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
         int level = gameManager.gameData.itemInfo[0].level;
         // A missing price string counts as 0, which makes the item free. A non-numeric string
         // throws from int.Parse.
@@ -911,7 +911,7 @@ public class GUIControl_Main : MonoBehaviour {
         if (!itemPriceIcon.enabled) {
             itemPriceIcon.enabled = true;
         }
-        DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+        DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
         itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
         // Bomb, heart and meat have a single flat price, always taken from the first row of the
         // level table.
@@ -919,7 +919,7 @@ public class GUIControl_Main : MonoBehaviour {
     }
 
     private void BombBuyButtonAction() {
-        DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+        DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
         int bombPrice = toIntZeroIfNull(DesItemLevels.levels[0].bombPrice);
 
         //Scanty check
@@ -992,13 +992,13 @@ public class GUIControl_Main : MonoBehaviour {
         if (!itemPriceIcon.enabled) {
             itemPriceIcon.enabled = true;
         }
-        DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+        DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
         itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
         itemPrice.text = DesItemLevels.levels[0].heartPrice.ToString();
     }
 
     private void HeartBuyButtonAction() {
-        DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+        DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
         int heartPrice = toIntZeroIfNull(DesItemLevels.levels[0].heartPrice);
 
         //Scanty check
@@ -1031,13 +1031,13 @@ public class GUIControl_Main : MonoBehaviour {
         if (!itemPriceIcon.enabled) {
             itemPriceIcon.enabled = true;
         }
-        DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+        DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
         itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
         itemPrice.text = DesItemLevels.levels[0].meatPrice.ToString();
     }
 
     private void MeatBuyButtonAction() {
-        DeserializedItemLevels DesItemLevels = gameManager.d.deserializedItemLevels;
+        DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
         int meatPrice = toIntZeroIfNull(DesItemLevels.levels[0].meatPrice);
 
         //Scanty check

@@ -96,7 +96,7 @@ public class GameManager : MonoBehaviour
 
     private float[] multiplier;
 
-    public DeserializedLevelsLoader d;
+    public DeserializedLevelsLoader levelsLoader;
 
     private static GameManager instance;
     public static GameManager Instance
@@ -137,9 +137,9 @@ public class GameManager : MonoBehaviour
             3.87f, 3.66f, 3.45f, 3.29f, 3.2f, 3.1f, 2.98f, 2.85f, 2.7f, 2.6f
         };
 
-        this.d = new DeserializedLevelsLoader();
+        this.levelsLoader = new DeserializedLevelsLoader();
 
-        d.generateItems();
+        levelsLoader.generateItems();
 
         this.gameData = new GameData();
         this.gameData.itemInfo = new Item[4];

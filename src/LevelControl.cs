@@ -267,8 +267,8 @@ public class LevelControl : MonoBehaviour
 
     private void loadCurrentLevel()
     {
-        DeserializedLevels dlevels = this.gameManager.d.deserializedLevels;
-        DeserializedItemLevels dItemLevels = this.gameManager.d.deserializedItemLevels;
+        DeserializedLevels dlevels = this.gameManager.levelsLoader.deserializedLevels;
+        DeserializedItemLevels dItemLevels = this.gameManager.levelsLoader.deserializedItemLevels;
 
         DeserializedLevels.Level rawLevel = dlevels.levels[this.startLevel - 1];
         DeserializedItemLevels.Level itemLevel = dItemLevels.levels[this.startLevel - 1];
@@ -291,7 +291,7 @@ public class LevelControl : MonoBehaviour
         foreach (DeserializedLevels.Item item in rawLevel.items)
         {
             string prefabName = item.prefab;
-            if (!this.gameManager.d.prefabPool.ContainsKey(prefabName))
+            if (!this.gameManager.levelsLoader.prefabPool.ContainsKey(prefabName))
             {
                 GameObject prefab = Resources.Load<GameObject>("Prefabs/Enemy/" + prefabName);
                 if (prefab == null)
@@ -299,11 +299,11 @@ public class LevelControl : MonoBehaviour
                     Debug.LogError("Prefab \"" + prefabName + "\" does not exists.");
                     continue;
                 }
-                this.gameManager.d.prefabPool.Add(prefabName, prefab);
+                this.gameManager.levelsLoader.prefabPool.Add(prefabName, prefab);
             }
 
             EnemyStruct enemy;
-            enemy.prefab = this.gameManager.d.prefabPool[prefabName];
+            enemy.prefab = this.gameManager.levelsLoader.prefabPool[prefabName];
             enemy.weight = toFloatOneIfNull(item.weight);
 
             this.sceneEnemyList.Add(enemy);

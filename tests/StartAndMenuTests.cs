@@ -16,7 +16,7 @@ public class StartAndMenuTests
             Assert.True(game.Data.levelList[0].active);
             Assert.False(game.Data.levelList[1].active);
             Assert.Equal(1, (int)game.Data.itemInfo[0].level);
-            Assert.Equal(60, game.Manager.d.deserializedLevels.levels.Length);
+            Assert.Equal(60, game.Manager.levelsLoader.deserializedLevels.levels.Length);
             Assert.False(SoundManager.Instance.effectSource.mute);
 
             GameManager first = game.Manager;
