@@ -5,7 +5,7 @@ public class GUIControl_Credits : MonoBehaviour
 {
     public GameObject creditsPanel;
     private Transform creditsTransform;
-    private RectTransform creditsRectTranform;
+    private RectTransform creditsRectTransform;
     private Button backButton;
     private GameObject scrollView;
     private Vector3 direction = new Vector3(0, 1, 0);
@@ -24,7 +24,7 @@ public class GUIControl_Credits : MonoBehaviour
     {
         // Content scrolls up at 0.2 world units per second until its anchored y reaches 992.9,
         // then stops.
-        if (creditsRectTranform.anchoredPosition.y < 992.9f)
+        if (creditsRectTransform.anchoredPosition.y < 992.9f)
         {
             creditsTransform.Translate(direction * 0.2f * Time.deltaTime, Space.World);
         }
@@ -45,7 +45,7 @@ public class GUIControl_Credits : MonoBehaviour
         backButton = creditsPanel.transform.GetChild(2).GetComponent<Button>();
 
         creditsTransform = scrollView.transform.GetChild(0);
-        creditsRectTranform = creditsTransform.GetComponent<RectTransform>();
+        creditsRectTransform = creditsTransform.GetComponent<RectTransform>();
     }
 
     private void EventSetup()

@@ -312,13 +312,13 @@ public class LevelControl : MonoBehaviour
 
     private void RollBackSpeed()
     {
-        GameObject[] Enemys = GameObject.FindGameObjectsWithTag("Enemy");
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
 
-        if (Enemys.Length > 0)
+        if (enemies.Length > 0)
         {
-            foreach (GameObject Enemy in Enemys)
+            foreach (GameObject enemyObject in enemies)
             {
-                global::Enemy enemyScript = Enemy.GetComponent<global::Enemy>();
+                Enemy enemyScript = enemyObject.GetComponent<Enemy>();
                 enemyScript.speed = enemyScript.savedSpeed;
 
                 animator = enemyScript.transform.GetComponent<Animator>();
