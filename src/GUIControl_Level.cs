@@ -258,8 +258,7 @@ public class GUIControl_Level : MonoBehaviour
 			extraHeart.enabled = true;
 			// Hearts beyond the three images are shown as a count, e.g. 5 hearts give three images
 			// and "+2".
-			int temp = gameManager.numOfHearts - 3;
-			extraHeart.text = "+" + temp.ToString ();
+			extraHeart.text = "+" + (gameManager.numOfHearts - 3).ToString ();
 		}
 	}
 	
@@ -608,8 +607,7 @@ public class GUIControl_Level : MonoBehaviour
 				heartImage [i].enabled = true;
 			}
 			extraHeart.enabled = true;
-			int temp = gameManager.numOfHearts - 3;
-			extraHeart.text = "+" + temp.ToString ();
+			extraHeart.text = "+" + (gameManager.numOfHearts - 3).ToString ();
 			
 		}
 	}

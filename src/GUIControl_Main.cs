@@ -275,7 +275,7 @@ public class GUIControl_Main : MonoBehaviour {
               new Vector3(354, 5769, 0), new Vector3(413, 5911, 0), new Vector3(441, 6059, 0), new Vector3(426, 6199, 0), new Vector3(394, 6339, 0),
               new Vector3(321, 6475, 0), new Vector3(252, 6614, 0), new Vector3(187, 6750, 0), new Vector3(165, 6889, 0), new Vector3(167, 7030, 0),
               new Vector3(238, 7168, 0), new Vector3(292, 7309, 0), new Vector3(350, 7456, 0), new Vector3(401, 7596, 0), new Vector3(433, 7732, 0),
-              new Vector3(444, 7870, 0), new Vector3(368, 8006, 0), new Vector3(319, 8147, 0), new Vector3(308, 8293, 0), new Vector3(295, 8442, 0)}; ;
+              new Vector3(444, 7870, 0), new Vector3(368, 8006, 0), new Vector3(319, 8147, 0), new Vector3(308, 8293, 0), new Vector3(295, 8442, 0)};
     }
 
     private void StartPanelSetup() {
@@ -564,21 +564,21 @@ public class GUIControl_Main : MonoBehaviour {
 
     IEnumerator BonusDigitAnim() {
         //Update coins
-        gameManager.UpdateItemCoins((int)gameManager.coinsFromGame);
+        gameManager.UpdateItemCoins(gameManager.coinsFromGame);
 
         //Digit animation
         int incre;
         // The step size keeps the count short. For 250 coins the step is 20: 0, 20 … 240 are
         // shown, then the exact 250. For 5 coins the step is 10, so only 0 is shown, then 5.
-        if ((int)gameManager.coinsFromGame > 1000)
+        if (gameManager.coinsFromGame > 1000)
             incre = 100;
-        else if ((int)gameManager.coinsFromGame > 100)
+        else if (gameManager.coinsFromGame > 100)
             incre = 20;
         else
             incre = 10;
         // The bound is inclusive, so zero coins still gives one frame showing 0 and one coin
         // sound.
-        for (int i = 0; i <= (int)gameManager.coinsFromGame; i += incre) {
+        for (int i = 0; i <= gameManager.coinsFromGame; i += incre) {
             yield return new WaitForSeconds(0.01f);
             bonusCoinsDigit.text = i.ToString();
             StartCoroutine(CoinsAnimSound());
@@ -592,13 +592,13 @@ public class GUIControl_Main : MonoBehaviour {
         int incre;
         // The score is compared as a long but counted with an int loop variable, so the steps
         // assume a score within int range.
-        if ((long)gameManager.score > 1000)
+        if (gameManager.score > 1000)
             incre = 100;
-        else if ((long)gameManager.score > 100)
+        else if (gameManager.score > 100)
             incre = 20;
         else
             incre = 10;
-        for (int i = 0; i <= (long)gameManager.score; i += incre) {
+        for (int i = 0; i <= gameManager.score; i += incre) {
             yield return new WaitForSeconds(0.01f);
             scoreDigit.text = i.ToString();
             StartCoroutine(CoinsAnimSound());
@@ -612,17 +612,17 @@ public class GUIControl_Main : MonoBehaviour {
         yield return StartCoroutine(ScoreDigitAnim());
 
         //Update coins
-        gameManager.UpdateItemCoins((int)gameManager.coinsFromGame);
+        gameManager.UpdateItemCoins(gameManager.coinsFromGame);
 
         //Digit animation
         int incre;
-        if ((int)gameManager.coinsFromGame > 1000)
+        if (gameManager.coinsFromGame > 1000)
             incre = 100;
-        else if ((int)gameManager.coinsFromGame > 100)
+        else if (gameManager.coinsFromGame > 100)
             incre = 20;
         else
             incre = 10;
-        for (int i = 0; i <= (int)gameManager.coinsFromGame; i += incre) {
+        for (int i = 0; i <= gameManager.coinsFromGame; i += incre) {
             yield return new WaitForSeconds(0.01f);
             coinsDigit.text = i.ToString();
             StartCoroutine(CoinsAnimSound());
@@ -1221,7 +1221,7 @@ public class GUIControl_Main : MonoBehaviour {
         if (isSuccess) {
             // This adds a second coinsFromGame on top of the one credited by the score animation,
             // which doubles the stage reward.
-            gameManager.UpdateItemCoins((int)gameManager.coinsFromGame);
+            gameManager.UpdateItemCoins(gameManager.coinsFromGame);
             StartCoroutine(DoubleCoinsDigitAnimForAds());
             // The button is hidden after a successful ad, so the doubling can happen only once per
             // score-panel visit.
@@ -1232,32 +1232,32 @@ public class GUIControl_Main : MonoBehaviour {
     IEnumerator DoubleCoinsDigitAnimForAds() {
         //Digit animation
         int incre;
-        if ((int)gameManager.coinsFromGame > 1000)
+        if (gameManager.coinsFromGame > 1000)
             incre = 100;
-        else if ((int)gameManager.coinsFromGame > 100)
+        else if (gameManager.coinsFromGame > 100)
             incre = 20;
         else
             incre = 10;
         if (gameManager.stageMode == GameManager.StageMode.clearScore) {
             // This counts up from the single reward to twice the reward on whichever panel is
             // showing, with the same step sizes as the first count.
-            for (int i = (int)gameManager.coinsFromGame; i <= (int)gameManager.coinsFromGame * 2; i += incre) {
+            for (int i = gameManager.coinsFromGame; i <= gameManager.coinsFromGame * 2; i += incre) {
                 yield return new WaitForSeconds(0.001f);
                 coinsDigit.text = i.ToString();
                 StartCoroutine(CoinsAnimSound());
             }
             //Exact digit
-            coinsDigit.text = ((int)gameManager.coinsFromGame * 2).ToString();
+            coinsDigit.text = (gameManager.coinsFromGame * 2).ToString();
             StartCoroutine(CoinsAnimSound());
         }
         if (gameManager.stageMode == GameManager.StageMode.failScore) {
-            for (int i = (int)gameManager.coinsFromGame; i <= (int)gameManager.coinsFromGame * 2; i += incre) {
+            for (int i = gameManager.coinsFromGame; i <= gameManager.coinsFromGame * 2; i += incre) {
                 yield return new WaitForSeconds(0.001f);
                 bonusCoinsDigit.text = i.ToString();
                 StartCoroutine(CoinsAnimSound());
             }
             //Exact digit
-            bonusCoinsDigit.text = ((int)gameManager.coinsFromGame * 2).ToString();
+            bonusCoinsDigit.text = (gameManager.coinsFromGame * 2).ToString();
             StartCoroutine(CoinsAnimSound());
         }
     }

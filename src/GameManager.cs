@@ -319,12 +319,12 @@ public class GameManager : MonoBehaviour
 
     public void UpdateTotalScore()
     {
-        this.gameData.totalScore += (long)this.score;
+        this.gameData.totalScore += this.score;
     }
 
     public void UpdateTotalZombieKill()
     {
-        this.gameData.totalZombieKill += (int)this.numOfKilledZombies;
+        this.gameData.totalZombieKill += this.numOfKilledZombies;
     }
 
     public void UpdateHeart(int num)

@@ -273,7 +273,7 @@ public class LevelControl : MonoBehaviour
         DeserializedLevels.Level rawLevel = dlevels.levels[this.startLevel - 1];
         DeserializedItemLevels.Level itemLevel = dItemLevels.levels[this.startLevel - 1];
 
-        var idx = ((int)gameManager.gameData.itemInfo[(int)Item.ItemType.touch].level) - 1;
+        var idx = gameManager.gameData.itemInfo[(int)Item.ItemType.touch].level - 1;
 
         // get item info.
         this.touchPower = toFloatZeroIfNull(dItemLevels.levels[idx].touchPower);
