@@ -35,7 +35,7 @@ public class GUIControl_Credits : MonoBehaviour
             Input.GetKeyDown(KeyCode.Escape))
         {
             gameManager.stageMode = GameManager.StageMode.start;
-            gameManager.LoadingScene("1_Main");
+            gameManager.LoadingScene(Constants.MAIN_SCENE);
         }
     }
 
@@ -55,7 +55,7 @@ public class GUIControl_Credits : MonoBehaviour
         backButton.onClick.AddListener(() => {
             gameManager.stageMode = GameManager.StageMode.start;
             SoundManager.Instance.ButtonSound();
-            gameManager.LoadingScene("1_Main");
+            gameManager.LoadingScene(Constants.MAIN_SCENE);
         });
     }
 }

@@ -357,7 +357,7 @@ public class GUIControl_Level : MonoBehaviour
 		}
 
 		// The scene load starts right after ShowAd without waiting for the ad to end.
-		gameManager.LoadingScene ("1_Main");
+		gameManager.LoadingScene (Constants.MAIN_SCENE);
 	}
 	
 	IEnumerator GameClearDelayTime ()
@@ -378,7 +378,7 @@ public class GUIControl_Level : MonoBehaviour
 			gameManager.readyToAds = false;
 		}
 
-		gameManager.LoadingScene ("1_Main");
+		gameManager.LoadingScene (Constants.MAIN_SCENE);
 		
 	}
 	
@@ -469,7 +469,7 @@ public class GUIControl_Level : MonoBehaviour
 		soundManager.zombieVoiceOn = false;
 		soundManager.BgmStop();
 
-		gameManager.LoadingScene ("1_Main");
+		gameManager.LoadingScene (Constants.MAIN_SCENE);
 	}
 
 	//각 버튼들의 이벤트 연결

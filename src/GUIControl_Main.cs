@@ -421,7 +421,7 @@ public class GUIControl_Main : MonoBehaviour {
         for (int i = 0; i < 60; i++) {
             // The child visibility set below is applied to the loaded prefab itself before
             // Instantiate, so each copy carries the state chosen for its own level.
-            GameObject tempButton = Resources.Load<GameObject>("Prefabs/UI/LevelButton");
+            GameObject tempButton = Resources.Load<GameObject>(Constants.UI_PREFAB_FOLDER + "LevelButton");
             if (gameManager.gameData.levelList[i].active) {
                 // Cleared and open levels differ only in which of children 0 and 1 is shown. Child
                 // 4 is the clickable overlay, and its targetGraphic follows the visible image so
@@ -851,7 +851,7 @@ public class GUIControl_Main : MonoBehaviour {
             itemDescription.text = "Level up your tap power\nto defeat the malicious\nzombies";
             itemBuyButton.onClick.RemoveAllListeners();
             itemBuyButton.onClick.AddListener(() => TouchBuyButtonAction());
-            itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
+            itemPriceIcon.sprite = Resources.Load<Sprite>(Constants.IMAGES_FOLDER + "icon_coin");
             DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
             int level = gameManager.gameData.itemInfo[0].level;
             // Prices are indexed by level - 1, so the tap level must be at least 1 and within the
@@ -912,7 +912,7 @@ public class GUIControl_Main : MonoBehaviour {
             itemPriceIcon.enabled = true;
         }
         DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
-        itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
+        itemPriceIcon.sprite = Resources.Load<Sprite>(Constants.IMAGES_FOLDER + "icon_coin");
         // Bomb, heart and meat have a single flat price, always taken from the first row of the
         // level table.
         itemPrice.text = DesItemLevels.levels[0].bombPrice.ToString();
@@ -955,7 +955,7 @@ public class GUIControl_Main : MonoBehaviour {
         if (!itemPriceIcon.enabled) {
             itemPriceIcon.enabled = true;
         }
-        itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_gem");
+        itemPriceIcon.sprite = Resources.Load<Sprite>(Constants.IMAGES_FOLDER + "icon_gem");
         // This is a fixed exchange of 10 gems for 8000 coins. CoinsBuyButtonAction uses the same
         // literals, so both places must change together.
         itemPrice.text = 10.ToString();
@@ -993,7 +993,7 @@ public class GUIControl_Main : MonoBehaviour {
             itemPriceIcon.enabled = true;
         }
         DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
-        itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
+        itemPriceIcon.sprite = Resources.Load<Sprite>(Constants.IMAGES_FOLDER + "icon_coin");
         itemPrice.text = DesItemLevels.levels[0].heartPrice.ToString();
     }
 
@@ -1032,7 +1032,7 @@ public class GUIControl_Main : MonoBehaviour {
             itemPriceIcon.enabled = true;
         }
         DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
-        itemPriceIcon.sprite = Resources.Load<Sprite>("Images/icon_coin");
+        itemPriceIcon.sprite = Resources.Load<Sprite>(Constants.IMAGES_FOLDER + "icon_coin");
         itemPrice.text = DesItemLevels.levels[0].meatPrice.ToString();
     }
 
@@ -1284,7 +1284,7 @@ public class GUIControl_Main : MonoBehaviour {
             soundManager.ButtonSound();
             //loading
             gameManager.playingLevel = index;
-            gameManager.LoadingScene("2_Play");
+            gameManager.LoadingScene(Constants.PLAY_SCENE);
         });
     }
 
@@ -1343,7 +1343,7 @@ public class GUIControl_Main : MonoBehaviour {
             //Sound effect
             soundManager.ButtonSound();
             soundManager.BgmPause();
-            gameManager.LoadingScene("4_Credits");
+            gameManager.LoadingScene(Constants.CREDITS_SCENE);
         });
         leaderBoardButton.onClick.RemoveAllListeners();
         leaderBoardButton.onClick.AddListener(ShowLeaderBoardAction);

@@ -418,7 +418,7 @@ public class GameManager : MonoBehaviour
 
     IEnumerator CutSceneLoad(string sceneName)
     {
-        Application.LoadLevel("3_Loading");
+        Application.LoadLevel(Constants.LOADING_SCENE);
         yield return new WaitForSeconds(1f);
         Application.LoadLevel(sceneName);
     }
@@ -430,9 +430,9 @@ public class GameManager : MonoBehaviour
 
     IEnumerator RestartGame()
     {
-        Application.LoadLevel("3_Loading");
+        Application.LoadLevel(Constants.LOADING_SCENE);
         yield return new WaitForSeconds(0.2f);
-        Application.LoadLevel("2_Play");
+        Application.LoadLevel(Constants.PLAY_SCENE);
     }
 
     public void Pause()

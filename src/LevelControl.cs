@@ -159,7 +159,7 @@ public class LevelControl : MonoBehaviour
             bgName = "bg_cemetery";
         }
 
-        background = Instantiate(Resources.Load<GameObject>("Prefabs/Bg/" + bgName));
+        background = Instantiate(Resources.Load<GameObject>(Constants.BG_PREFAB_FOLDER + bgName));
         background.transform.SetParent(bgCanvas.transform, false);
     }
 
@@ -293,7 +293,7 @@ public class LevelControl : MonoBehaviour
             string prefabName = item.prefab;
             if (!this.gameManager.levelsLoader.prefabPool.ContainsKey(prefabName))
             {
-                GameObject prefab = Resources.Load<GameObject>("Prefabs/Enemy/" + prefabName);
+                GameObject prefab = Resources.Load<GameObject>(Constants.ENEMY_PREFABS_FOLDER + prefabName);
                 if (prefab == null)
                 {
                     Debug.LogError("Prefab \"" + prefabName + "\" does not exists.");
