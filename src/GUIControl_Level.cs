@@ -130,7 +130,7 @@ public class GUIControl_Level : MonoBehaviour
 
 		//하트
 		heartPanel = inGameUI.transform.GetChild (2).gameObject;
-		heartImage = new Image[3];
+		heartImage = new Image[Constants.NUM_OF_HEART];
 		heartImage [0] = heartPanel.transform.GetChild (0).GetComponent<Image> ();
 		heartImage [1] = heartPanel.transform.GetChild (1).GetComponent<Image> ();
 		heartImage [2] = heartPanel.transform.GetChild (2).GetComponent<Image> ();
@@ -188,7 +188,7 @@ public class GUIControl_Level : MonoBehaviour
 	void InitItemBar ()
 	{
 		// Only the first four itemInfo entries are scanned; the touch type has no button.
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < Constants.NUM_OF_ITEM; i++) {
 			switch (gameManager.gameData.itemInfo [i].itemType) {
 			case Item.ItemType.touch:
 				break;
@@ -244,7 +244,7 @@ public class GUIControl_Level : MonoBehaviour
 	void InitHearts ()
 	{
 		//하트가 3개 이하이면 하트 그림으로 초기화
-		if (gameManager.numOfHearts <= 3) {
+		if (gameManager.numOfHearts <= Constants.NUM_OF_HEART) {
 			// Only as many images as hearts are enabled; images above the count are not switched
 			// off here.
 			for (int i = 0; i < gameManager.numOfHearts; i++) {
@@ -252,13 +252,13 @@ public class GUIControl_Level : MonoBehaviour
 			}
 			extraHeart.enabled = false;
 		} else { //하트가 3개를 넘을 때, 하트 그림과 숫자로 초기화
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < Constants.NUM_OF_HEART; i++) {
 				heartImage [i].enabled = true;
 			}
 			extraHeart.enabled = true;
 			// Hearts beyond the three images are shown as a count, e.g. 5 hearts give three images
 			// and "+2".
-			extraHeart.text = "+" + (gameManager.numOfHearts - 3).ToString ();
+			extraHeart.text = "+" + (gameManager.numOfHearts - Constants.NUM_OF_HEART).ToString ();
 		}
 	}
 	
@@ -282,7 +282,7 @@ public class GUIControl_Level : MonoBehaviour
 		bombProgressBarAction.fillAmount = 0f;
 		
 		//폭탄 개수 체크
-		if (gameManager.gameData.itemInfo [1].number > 0) {
+		if (gameManager.gameData.itemInfo [Constants.BOMB].number > 0) {
 			bombButton.interactable = true;
 		}
 	}
@@ -319,7 +319,7 @@ public class GUIControl_Level : MonoBehaviour
 		meatProgressBarAction.fillAmount = 0f;
 		
 		//고기(두루미) 개수 체크
-		if (gameManager.gameData.itemInfo [3].number > 0) {
+		if (gameManager.gameData.itemInfo [Constants.MEAT].number > 0) {
 			meatButton.interactable = true;
 		}
 	}
@@ -547,9 +547,9 @@ public class GUIControl_Level : MonoBehaviour
 	//보유한 성직자 갱신
 	public void UpdateItemBomb ()
 	{
-		numOfBomb.text = gameManager.gameData.itemInfo [1].number.ToString ();
+		numOfBomb.text = gameManager.gameData.itemInfo [Constants.BOMB].number.ToString ();
 		// A count below one disables the button and hides its count badge.
-		if (gameManager.gameData.itemInfo[1].number < 1) {
+		if (gameManager.gameData.itemInfo[Constants.BOMB].number < 1) {
 			bombButton.interactable = false;
 			bombButton.transform.GetChild (0).gameObject.SetActive (false);
 		}
@@ -558,8 +558,8 @@ public class GUIControl_Level : MonoBehaviour
 	//보유한 하트 갱신
 	public void UpdateItemHeart ()
 	{
-		numOfHeart.text = gameManager.gameData.itemInfo [2].number.ToString ();
-		if (gameManager.gameData.itemInfo [2].number < 1) {
+		numOfHeart.text = gameManager.gameData.itemInfo [Constants.HEART].number.ToString ();
+		if (gameManager.gameData.itemInfo [Constants.HEART].number < 1) {
 			heartButton.interactable = false;
 			heartButton.transform.GetChild (0).gameObject.SetActive (false);
 		}
@@ -568,8 +568,8 @@ public class GUIControl_Level : MonoBehaviour
 	//보유한 고기 갱신
 	public void UpdateItemMeat ()
 	{
-		numOfMeat.text = gameManager.gameData.itemInfo [3].number.ToString ();
-		if (gameManager.gameData.itemInfo [3].number < 1) {
+		numOfMeat.text = gameManager.gameData.itemInfo [Constants.MEAT].number.ToString ();
+		if (gameManager.gameData.itemInfo [Constants.MEAT].number < 1) {
 			meatButton.interactable = false;
 			meatButton.transform.GetChild (0).gameObject.SetActive (false);
 		}
@@ -578,12 +578,12 @@ public class GUIControl_Level : MonoBehaviour
 	//모든 하트 삭제
 	public void RemoveUIHeart ()
 	{
-		if (gameManager.numOfHearts <= 3) {
+		if (gameManager.numOfHearts <= Constants.NUM_OF_HEART) {
 			for (int i = 0; i < gameManager.numOfHearts; i++) {
 				heartImage [i].enabled = false;
 			}
 		} else {
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < Constants.NUM_OF_HEART; i++) {
 				heartImage [i].enabled = false;
 			}
 		}
@@ -597,17 +597,17 @@ public class GUIControl_Level : MonoBehaviour
 	//UI 하트 갱신
 	public void UpdateUIHeart ()
 	{
-		if (gameManager.numOfHearts <= 3) {
+		if (gameManager.numOfHearts <= Constants.NUM_OF_HEART) {
 			for (int i = 0; i < gameManager.numOfHearts; i++) {
 				heartImage [i].enabled = true;
 			}
 			extraHeart.enabled = false;
 		} else {	
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < Constants.NUM_OF_HEART; i++) {
 				heartImage [i].enabled = true;
 			}
 			extraHeart.enabled = true;
-			extraHeart.text = "+" + (gameManager.numOfHearts - 3).ToString ();
+			extraHeart.text = "+" + (gameManager.numOfHearts - Constants.NUM_OF_HEART).ToString ();
 			
 		}
 	}

@@ -261,8 +261,8 @@ public class GUIControl_Main : MonoBehaviour {
 
     private void LevelPositionSetup() {
         // These are the map positions of the 60 level buttons in the content's local space,
-        // indexed by level - 1. The count must match the 60 in PopulateLevel and the index range
-        // used by ActiveStageCentering. Each step adds roughly 135-150 in y going up the map.
+        // indexed by level - 1. The count must match NUM_OF_LEVEL in PopulateLevel and the index
+        // range used by ActiveStageCentering. Each step adds roughly 135-150 in y going up the map.
         levelPosition = new Vector3[]{
               new Vector3(283, 242, 0), new Vector3(287, 381, 0), new Vector3(305, 520, 0), new Vector3(327, 654, 0),new Vector3(345, 787, 0),
               new Vector3(281, 924, 0), new Vector3(226, 1058, 0), new Vector3(257, 1191, 0), new Vector3(332, 1326, 0), new Vector3(398, 1463, 0),
@@ -339,8 +339,8 @@ public class GUIControl_Main : MonoBehaviour {
         tipsModal = stagePanel.transform.GetChild(8).gameObject;
         // Selection and tips page start at 0, so the tap item and the first tips page are the
         // defaults.
-        selectedItem = 0;
-        selectedTips = 0;
+        selectedItem = Constants.TOUCH;
+        selectedTips = Constants.TIPS_HOWTOPLAY;
     }
 
     private void ScorePanelSetup() {
@@ -418,7 +418,7 @@ public class GUIControl_Main : MonoBehaviour {
 
     private void PopulateLevel() {
         //Load level button prefab, Set active, Setting item, Create button, Set on screen
-        for (int i = 0; i < 60; i++) {
+        for (int i = 0; i < Constants.NUM_OF_LEVEL; i++) {
             // The child visibility set below is applied to the loaded prefab itself before
             // Instantiate, so each copy carries the state chosen for its own level.
             GameObject tempButton = Resources.Load<GameObject>(Constants.UI_PREFAB_FOLDER + "LevelButton");
@@ -489,13 +489,13 @@ public class GUIControl_Main : MonoBehaviour {
         currentCoins.text = gameManager.gameData.coins.ToString();
         currentGems.text = gameManager.gameData.jewel.ToString();
         // At level 60 the tap label shows MAX instead of a level number.
-        if (gameManager.gameData.itemInfo[0].level == 60)
+        if (gameManager.gameData.itemInfo[Constants.TOUCH].level == Constants.NUM_OF_ITEMLEVEL)
             touchItemInfo.text = "MAX";
         else
-            touchItemInfo.text = "LV." + gameManager.gameData.itemInfo[0].level.ToString();
-        bombItemInfo.text = gameManager.gameData.itemInfo[1].number.ToString();
-        heartItemInfo.text = gameManager.gameData.itemInfo[2].number.ToString();
-        meatItemInfo.text = gameManager.gameData.itemInfo[3].number.ToString();
+            touchItemInfo.text = "LV." + gameManager.gameData.itemInfo[Constants.TOUCH].level.ToString();
+        bombItemInfo.text = gameManager.gameData.itemInfo[Constants.BOMB].number.ToString();
+        heartItemInfo.text = gameManager.gameData.itemInfo[Constants.HEART].number.ToString();
+        meatItemInfo.text = gameManager.gameData.itemInfo[Constants.MEAT].number.ToString();
     }
 
     private void MoveToScorePanel(bool stageClear) {
@@ -636,35 +636,35 @@ public class GUIControl_Main : MonoBehaviour {
         // The indices are 0 tap, 1 bomb, 2 heart, 3 meat and 4 coins. This differs from the shop's
         // child order, where coins is third. Any other value leaves all highlights unchanged.
         switch (selectedItem) {
-            case 0:
+            case Constants.TOUCH:
                 touchSelected.SetActive(true);
                 bombSelected.SetActive(false);
                 coinsSelected.SetActive(false);
                 heartSelected.SetActive(false);
                 meatSelected.SetActive(false);
                 break;
-            case 1:
+            case Constants.BOMB:
                 touchSelected.SetActive(false);
                 bombSelected.SetActive(true);
                 coinsSelected.SetActive(false);
                 heartSelected.SetActive(false);
                 meatSelected.SetActive(false);
                 break;
-            case 2:
+            case Constants.HEART:
                 touchSelected.SetActive(false);
                 bombSelected.SetActive(false);
                 coinsSelected.SetActive(false);
                 heartSelected.SetActive(true);
                 meatSelected.SetActive(false);
                 break;
-            case 3:
+            case Constants.MEAT:
                 touchSelected.SetActive(false);
                 bombSelected.SetActive(false);
                 coinsSelected.SetActive(false);
                 heartSelected.SetActive(false);
                 meatSelected.SetActive(true);
                 break;
-            case 4:
+            case Constants.COINS:
                 touchSelected.SetActive(false);
                 bombSelected.SetActive(false);
                 coinsSelected.SetActive(true);
@@ -728,7 +728,7 @@ public class GUIControl_Main : MonoBehaviour {
 
         // nextLevel is 1-based and indexes the 60-entry position table; it is 61 once every
         // level is cleared, and then the map centres on level 60.
-        Vector3 activeLevelPos = levelPosition[Mathf.Min(gameManager.gameData.nextLevel, 60) - 1];
+        Vector3 activeLevelPos = levelPosition[Mathf.Min(gameManager.gameData.nextLevel, Constants.NUM_OF_LEVEL) - 1];
         Vector3 stagePos;
         float yPos = activeLevelPos.y;
         // This centres the map on the next stage, with the content's y clamped to -640..-8000.
@@ -756,14 +756,14 @@ public class GUIControl_Main : MonoBehaviour {
 
     private void TipsButtonAction() {
         // Tips always reopen at the first page.
-        selectedTips = 0;
+        selectedTips = Constants.TIPS_HOWTOPLAY;
         TipsPanelAction();
         tipsModal.SetActive(true);
     }
 
     private void TipsPanelAction() {
         switch (selectedTips) {
-            case 0:
+            case Constants.TIPS_HOWTOPLAY:
                 howToPlayPanel.SetActive(true);
                 bombItemPanel.SetActive(false);
                 heartItemPanel.SetActive(false);
@@ -772,7 +772,7 @@ public class GUIControl_Main : MonoBehaviour {
                 leftArrow.interactable = false;
                 rightArrow.interactable = true;
                 break;
-            case 1:
+            case Constants.TIPS_BOMBITEM:
                 howToPlayPanel.SetActive(false);
                 bombItemPanel.SetActive(true);
                 heartItemPanel.SetActive(false);
@@ -781,7 +781,7 @@ public class GUIControl_Main : MonoBehaviour {
                 leftArrow.interactable = true;
                 rightArrow.interactable = true;
                 break;
-            case 2:
+            case Constants.TIPS_HEARTITEM:
                 howToPlayPanel.SetActive(false);
                 bombItemPanel.SetActive(false);
                 heartItemPanel.SetActive(true);
@@ -790,7 +790,7 @@ public class GUIControl_Main : MonoBehaviour {
                 leftArrow.interactable = true;
                 rightArrow.interactable = true;
                 break;
-            case 3:
+            case Constants.TIPS_MEATITEM:
                 howToPlayPanel.SetActive(false);
                 bombItemPanel.SetActive(false);
                 heartItemPanel.SetActive(false);
@@ -799,7 +799,7 @@ public class GUIControl_Main : MonoBehaviour {
                 leftArrow.interactable = true;
                 rightArrow.interactable = true;
                 break;
-            case 4:
+            case Constants.TIPS_GEMSITEM:
                 howToPlayPanel.SetActive(false);
                 bombItemPanel.SetActive(false);
                 heartItemPanel.SetActive(false);
@@ -822,26 +822,26 @@ public class GUIControl_Main : MonoBehaviour {
     /// facing the end.
     /// </summary>
     private void rightArrowAction() {
-        if (selectedTips < 4)
+        if (selectedTips < Constants.TIPS_GEMSITEM)
             selectedTips++;
         TipsPanelAction();
     }
 
     private void leftArrowAction() {
-        if (selectedTips > 0)
+        if (selectedTips > Constants.TIPS_HOWTOPLAY)
             selectedTips--;
         TipsPanelAction();
     }
 
     private void TouchItemButtonAction() {
-        selectedItem = 0;
+        selectedItem = Constants.TOUCH;
         UpdateItemSelected();
 
         itemTitle.text = "TAP";
 
         // Level 60 is the tap cap. At the cap the buy button loses its listener and the price
         // widgets are hidden; the other item views re-enable them.
-        if (gameManager.gameData.itemInfo[0].level == 60) {
+        if (gameManager.gameData.itemInfo[Constants.TOUCH].level == Constants.NUM_OF_ITEMLEVEL) {
             itemDescription.text = "You got the maximum level!!!";
             touchItemInfo.text = "MAX";
             itemPriceIcon.enabled = false;
@@ -853,7 +853,7 @@ public class GUIControl_Main : MonoBehaviour {
             itemBuyButton.onClick.AddListener(() => TouchBuyButtonAction());
             itemPriceIcon.sprite = Resources.Load<Sprite>(Constants.IMAGES_FOLDER + "icon_coin");
             DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
-            int level = gameManager.gameData.itemInfo[0].level;
+            int level = gameManager.gameData.itemInfo[Constants.TOUCH].level;
             // Prices are indexed by level - 1, so the tap level must be at least 1 and within the
             // price table's length.
             itemPrice.text = DesItemLevels.levels[level - 1].touchPrice.ToString();
@@ -863,14 +863,14 @@ public class GUIControl_Main : MonoBehaviour {
     private void TouchBuyButtonAction() {
         //Zero if not exist
         DeserializedItemLevels DesItemLevels = gameManager.levelsLoader.deserializedItemLevels;
-        int level = gameManager.gameData.itemInfo[0].level;
+        int level = gameManager.gameData.itemInfo[Constants.TOUCH].level;
         // A missing price string counts as 0, which makes the item free. A non-numeric string
         // throws from int.Parse.
         int touchPrice = toIntZeroIfNull(DesItemLevels.levels[level - 1].touchPrice);
 
         //Scanty check
         if (touchPrice > gameManager.gameData.coins) {
-            ScantyPanelAction(0);
+            ScantyPanelAction(Constants.TOUCH);
         } else {
             //Buy & upgrade
             soundManager.BuySound();
@@ -879,16 +879,16 @@ public class GUIControl_Main : MonoBehaviour {
             gameManager.UpdateItemTouch();
             gameManager.UpdateItemCoins(-touchPrice);
             currentCoins.text = gameManager.gameData.coins.ToString();
-            if (gameManager.gameData.itemInfo[0].level == 60) {
+            if (gameManager.gameData.itemInfo[Constants.TOUCH].level == Constants.NUM_OF_ITEMLEVEL) {
                 itemDescription.text = "You got the maximum level!!!";
                 touchItemInfo.text = "MAX";
                 itemPriceIcon.enabled = false;
                 itemPrice.enabled = false;
                 itemBuyButton.onClick.RemoveAllListeners();
             } else {
-                touchItemInfo.text = "LV." + gameManager.gameData.itemInfo[0].level.ToString();
+                touchItemInfo.text = "LV." + gameManager.gameData.itemInfo[Constants.TOUCH].level.ToString();
                 //Info text  update
-                level = gameManager.gameData.itemInfo[0].level;
+                level = gameManager.gameData.itemInfo[Constants.TOUCH].level;
                 itemPrice.text = DesItemLevels.levels[level - 1].touchPrice.ToString();
             }
         }
@@ -896,7 +896,7 @@ public class GUIControl_Main : MonoBehaviour {
 
     //Action button
     private void BombItemButtonAction() {
-        selectedItem = 1;
+        selectedItem = Constants.BOMB;
         UpdateItemSelected();
 
         itemTitle.text = "BOMB";
@@ -924,17 +924,17 @@ public class GUIControl_Main : MonoBehaviour {
 
         //Scanty check
         if (bombPrice > gameManager.gameData.coins) {
-            ScantyPanelAction(1);
+            ScantyPanelAction(Constants.BOMB);
         } else {
             //Buy & upgrade
             soundManager.BuySound();
-            // Each purchase adds one unit; the count shown comes from itemInfo[1].
+            // Each purchase adds one unit; the count shown comes from itemInfo[Constants.BOMB].
             gameManager.UpdateItemBomb(1);
             gameManager.UpdateItemCoins(-bombPrice);
             currentCoins.text = gameManager.gameData.coins.ToString();
 
             //Info text update
-            bombItemInfo.text = gameManager.gameData.itemInfo[1].number.ToString();
+            bombItemInfo.text = gameManager.gameData.itemInfo[Constants.BOMB].number.ToString();
         }
     }
 
@@ -942,7 +942,7 @@ public class GUIControl_Main : MonoBehaviour {
     private void CoinsItemButtonAction() {
         // The coins pack uses selection index 4 so its highlight matches the case in
         // UpdateItemSelected.
-        selectedItem = 4;
+        selectedItem = Constants.COINS;
         UpdateItemSelected();
 
         itemTitle.text = "COINS";
@@ -964,7 +964,7 @@ public class GUIControl_Main : MonoBehaviour {
     private void CoinsBuyButtonAction() {
         //Scanty check
         if (10 > gameManager.gameData.jewel) {
-            ScantyPanelAction(4);
+            ScantyPanelAction(Constants.COINS);
         } else {
             //Buy & upgrade
             soundManager.BuySound();
@@ -979,7 +979,7 @@ public class GUIControl_Main : MonoBehaviour {
 
     //Action button
     private void HeartItemButtonAction() {
-        selectedItem = 2;
+        selectedItem = Constants.HEART;
         UpdateItemSelected();
 
         itemTitle.text = "HEART";
@@ -1003,7 +1003,7 @@ public class GUIControl_Main : MonoBehaviour {
 
         //Scanty check
         if (heartPrice > gameManager.gameData.coins) {
-            ScantyPanelAction(2);
+            ScantyPanelAction(Constants.HEART);
         } else {
             //Buy & upgrade
             soundManager.BuySound();
@@ -1012,13 +1012,13 @@ public class GUIControl_Main : MonoBehaviour {
             currentCoins.text = gameManager.gameData.coins.ToString();
 
             //Info text update
-            heartItemInfo.text = gameManager.gameData.itemInfo[2].number.ToString();
+            heartItemInfo.text = gameManager.gameData.itemInfo[Constants.HEART].number.ToString();
         }
     }
 
     //Action button
     private void MeatItemButtonAction() {
-        selectedItem = 3;
+        selectedItem = Constants.MEAT;
         UpdateItemSelected();
 
         itemTitle.text = "MEAT";
@@ -1042,7 +1042,7 @@ public class GUIControl_Main : MonoBehaviour {
 
         //Scanty check
         if (meatPrice > gameManager.gameData.coins) {
-            ScantyPanelAction(3);
+            ScantyPanelAction(Constants.MEAT);
         } else {
             //Buy & upgrade
             soundManager.BuySound();
@@ -1051,7 +1051,7 @@ public class GUIControl_Main : MonoBehaviour {
             currentCoins.text = gameManager.gameData.coins.ToString();
 
             //Info text update
-            meatItemInfo.text = gameManager.gameData.itemInfo[3].number.ToString();
+            meatItemInfo.text = gameManager.gameData.itemInfo[Constants.MEAT].number.ToString();
         }
     }
 
@@ -1067,7 +1067,7 @@ public class GUIControl_Main : MonoBehaviour {
     private void ScantyPanelAction(int itemType) {
         soundManager.PopupSound();
         scantyModal.SetActive(true);
-        if (itemType == 4) {
+        if (itemType == Constants.COINS) {
             scantyTitle.text = "Not Enough Gems!";
             scantyDescription.text = "You don't have enough gems.\nGet some more gems\nin the shop!";
         } else {

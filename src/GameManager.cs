@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviour
             Destroy(gameObject);
         }
 
-        this.numOfHearts = 3;
+        this.numOfHearts = Constants.NUM_OF_HEART;
         this.numOfKilledZombies = 0;
         this.score = 0;
         this.coinsFromGame = 0;
@@ -127,7 +127,7 @@ public class GameManager : MonoBehaviour
         this.stageMode = StageMode.start;
         this.readyToAds = false;
 
-        multiplier = new float[60]
+        multiplier = new float[Constants.NUM_OF_LEVEL]
         {
             3.9f, 4f, 4.8f, 5.3f, 5.72f, 6.43f, 6.81f, 6.84f, 7.46f, 8.1f,
             8.7f, 8.58f, 8.8f, 9.73f, 8.88f, 8.26f, 8.23f, 8.45f, 8.67f, 8.4f,
@@ -142,8 +142,8 @@ public class GameManager : MonoBehaviour
         levelsLoader.generateItems();
 
         this.gameData = new GameData();
-        this.gameData.itemInfo = new Item[4];
-        this.gameData.levelList = new LevelInfo[60];
+        this.gameData.itemInfo = new Item[Constants.NUM_OF_ITEM];
+        this.gameData.levelList = new LevelInfo[Constants.NUM_OF_LEVEL];
 
         InitGameData();
 
@@ -181,17 +181,17 @@ public class GameManager : MonoBehaviour
 
             this.gameData.lastWatchedDailyAds = 0;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.NUM_OF_ITEM; i++)
             {
                 this.gameData.itemInfo[i] = new Item();
             }
 
-            this.gameData.itemInfo[0].itemType = Item.ItemType.touch;
-            this.gameData.itemInfo[1].itemType = Item.ItemType.bomb;
-            this.gameData.itemInfo[2].itemType = Item.ItemType.heart;
-            this.gameData.itemInfo[3].itemType = Item.ItemType.meat;
+            this.gameData.itemInfo[Constants.TOUCH].itemType = Item.ItemType.touch;
+            this.gameData.itemInfo[Constants.BOMB].itemType = Item.ItemType.bomb;
+            this.gameData.itemInfo[Constants.HEART].itemType = Item.ItemType.heart;
+            this.gameData.itemInfo[Constants.MEAT].itemType = Item.ItemType.meat;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.NUM_OF_ITEM; i++)
             {
                 switch (this.gameData.itemInfo[i].itemType)
                 {
@@ -221,7 +221,7 @@ public class GameManager : MonoBehaviour
                 }
             }
 
-            for (int i = 0; i < 60; i++)
+            for (int i = 0; i < Constants.NUM_OF_LEVEL; i++)
             {
                 LevelInfo levelInfo = new LevelInfo();
 
@@ -281,7 +281,7 @@ public class GameManager : MonoBehaviour
 
     public void UpdateItemTouch()
     {
-        if (this.gameData.itemInfo[(int)Item.ItemType.touch].level != 60)
+        if (this.gameData.itemInfo[(int)Item.ItemType.touch].level != Constants.NUM_OF_ITEMLEVEL)
         {
             this.gameData.itemInfo[(int)Item.ItemType.touch].level++;
         }
@@ -386,7 +386,7 @@ public class GameManager : MonoBehaviour
             this.gameData.sound = data.sound;
             this.gameData.lastWatchedDailyAds = data.lastWatchedDailyAds;
 
-            for (int i = 0; i < 60; i++)
+            for (int i = 0; i < Constants.NUM_OF_LEVEL; i++)
             {
                 LevelInfo levelInfo = new LevelInfo();
                 levelInfo.active = data.levelList[i].active;
@@ -396,7 +396,7 @@ public class GameManager : MonoBehaviour
                 this.gameData.levelList[i] = levelInfo;
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.NUM_OF_ITEM; i++)
             {
                 Item item = new Item();
                 item.itemName = data.itemInfo[i].itemName;

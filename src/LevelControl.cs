@@ -78,7 +78,7 @@ public class LevelControl : MonoBehaviour
 
         enemyLayerDepth = 496;
 
-        gameManager.numOfHearts = 3;
+        gameManager.numOfHearts = Constants.NUM_OF_HEART;
 
         InitBackgroundImage();
 
