@@ -9,10 +9,10 @@ public class BaldZombie : Enemy
 	
 	void OnEnable()
 	{
-		scoreByKill = 54f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.BALD_KILL_SCORE;
+		speed = Constants.BALD_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 140f * levelControl.levelBoost;
+		maxHealth = Constants.BALD_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 		
 		healthBar.size = 1;

@@ -9,10 +9,10 @@ public class BatZombie : Enemy
 	
 	void OnEnable()
 	{
-		scoreByKill = 21f;
-		speed = 0.8f * levelControl.speedBoost;
+		scoreByKill = Constants.BAT_KILL_SCORE;
+		speed = Constants.BAT_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 60f * levelControl.levelBoost;
+		maxHealth = Constants.BAT_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 		
 		healthBar.size = 1;

@@ -9,10 +9,10 @@ public class BlanketZombie : Enemy
 	
 	void OnEnable()
 	{
-		scoreByKill = 39f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.BLANKET_KILL_SCORE;
+		speed = Constants.BLANKET_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 100f * levelControl.levelBoost;
+		maxHealth = Constants.BLANKET_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 		
 		healthBar.size = 1;

@@ -9,10 +9,10 @@ public class BoyZombie : Enemy
 	
 	void OnEnable()
 	{
-		scoreByKill = 9f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.BOY_KILL_SCORE;
+		speed = Constants.BOY_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 20f * levelControl.levelBoost;
+		maxHealth = Constants.BOY_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 		
 		healthBar.size = 1;

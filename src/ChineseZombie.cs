@@ -9,10 +9,10 @@ public class ChineseZombie : Enemy
 	
 	void OnEnable()
 	{
-		scoreByKill = 60f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.CHINESE_KILL_SCORE;
+		speed = Constants.CHINESE_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 150f * levelControl.levelBoost;
+		maxHealth = Constants.CHINESE_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 		
 		healthBar.size = 1;

@@ -9,10 +9,10 @@ public class GirlZombie : Enemy
 
 	void OnEnable()
 	{
-		scoreByKill = 27f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.GIRL_KILL_SCORE;
+		speed = Constants.GIRL_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 90f * levelControl.levelBoost;
+		maxHealth = Constants.GIRL_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 
 		healthBar.size = 1;

@@ -23,7 +23,7 @@ public class ObjectPool
         parent.parent = canvas.transform;
 
         // Five instances are made up front; the pool grows on demand beyond that.
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < Constants.INITIAL_CAPACITY; i++)
         {
             GameObject obj = Object.Instantiate(prefab);
             obj.transform.parent = parent;

@@ -9,10 +9,10 @@ public class OldZombie : Enemy
 
 	void OnEnable()
 	{
-		scoreByKill = 15f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.OLD_KILL_SCORE;
+		speed = Constants.OLD_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 40f * levelControl.levelBoost;
+		maxHealth = Constants.OLD_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 
 		healthBar.size = 1;

@@ -9,10 +9,10 @@ public class PoliceZombie : Enemy
 
 	void OnEnable()
 	{
-		scoreByKill = 48f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.POLICE_KILL_SCORE;
+		speed = Constants.POLICE_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 120f * levelControl.levelBoost;
+		maxHealth = Constants.POLICE_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 
 		healthBar.size = 1;

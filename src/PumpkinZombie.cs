@@ -9,10 +9,10 @@ public class PumpkinZombie : Enemy
 	
 	void OnEnable()
 	{
-		scoreByKill = 51f;
-		speed = 0.3f * levelControl.speedBoost;
+		scoreByKill = Constants.PUMPKIN_KILL_SCORE;
+		speed = Constants.PUMPKIN_SPEED * levelControl.speedBoost;
 		savedSpeed = speed;
-		maxHealth = 130f * levelControl.levelBoost;
+		maxHealth = Constants.PUMPKIN_BASE_HEALTH * levelControl.levelBoost;
 		health = maxHealth;
 		
 		healthBar.size = 1;

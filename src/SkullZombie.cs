@@ -13,10 +13,10 @@ public class SkullZombie : Enemy
     /// </summary>
     private void OnEnable()
     {
-        scoreByKill = 21f;
-        speed = 0.3f * levelControl.speedBoost;
+        scoreByKill = Constants.SKULL_KILL_SCORE;
+        speed = Constants.SKULL_SPEED * levelControl.speedBoost;
         savedSpeed = speed;
-        maxHealth = 80f * levelControl.levelBoost;
+        maxHealth = Constants.SKULL_BASE_HEALTH * levelControl.levelBoost;
         health = maxHealth;        
         healthBar.size = 1;
         healthBar.gameObject.SetActive(false);

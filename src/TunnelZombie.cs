@@ -25,10 +25,10 @@ public class TunnelZombie : Enemy
     /// </summary>
     private void OnEnable()
     {
-        scoreByKill = 45f;
-        speed = 0.3f * levelControl.speedBoost;
+        scoreByKill = Constants.TUNNEL_KILL_SCORE;
+        speed = Constants.TUNNEL_SPEED * levelControl.speedBoost;
         savedSpeed = speed;
-        maxHealth = 110f * levelControl.levelBoost;
+        maxHealth = Constants.TUNNEL_BASE_HEALTH * levelControl.levelBoost;
         health = maxHealth;
         healthBar.size = 1;
         healthBar.gameObject.SetActive(false);

@@ -18,10 +18,10 @@ public class WitchZombie : Enemy
     /// </summary>
     private void OnEnable()
     {
-        scoreByKill = 33f;
-        speed = 0.3f * levelControl.speedBoost;
+        scoreByKill = Constants.WITCH_KILL_SCORE;
+        speed = Constants.WITCH_SPEED * levelControl.speedBoost;
         savedSpeed = speed;
-        maxHealth = 95f * levelControl.levelBoost;
+        maxHealth = Constants.WITCH_BASE_HEALTH * levelControl.levelBoost;
         health = maxHealth;
         healthBar.size = 1;
         healthBar.gameObject.SetActive(false);
