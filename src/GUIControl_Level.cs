@@ -338,7 +338,7 @@ public class GUIControl_Level : MonoBehaviour
 	
 	IEnumerator GameOverDelayTime ()
 	{
-		yield return new WaitForSeconds (0.5f);
+		yield return new WaitForSeconds (Constants.GAME_DELAYTIME);
 		
 		//코인 정산
 		gameManager.UpdateCoinsFromGame (levelControl.coinsFromKill / 3);
@@ -362,7 +362,7 @@ public class GUIControl_Level : MonoBehaviour
 	
 	IEnumerator GameClearDelayTime ()
 	{
-		yield return new WaitForSeconds (0.5f);
+		yield return new WaitForSeconds (Constants.GAME_DELAYTIME);
 		
 		//코인 정산
 		gameManager.UpdateCoinsFromGame (levelControl.coinsFromKill);

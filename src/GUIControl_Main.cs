@@ -521,37 +521,37 @@ public class GUIControl_Main : MonoBehaviour {
             //Report achievements
             // total kill
             if (gameManager.gameData.totalZombieKill >= 3800) {
-                playServiceCon.reportAchievement("achievement_3800_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_3800_ZOMBIES);
             } else if (gameManager.gameData.totalZombieKill >= 2500) {
-                playServiceCon.reportAchievement("achievement_2500_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_2500_ZOMBIES);
             } else if (gameManager.gameData.totalZombieKill >= 1700) {
-                playServiceCon.reportAchievement("achievement_1700_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_1700_ZOMBIES);
             } else if (gameManager.gameData.totalZombieKill >= 1300) {
-                playServiceCon.reportAchievement("achievement_1300_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_1300_ZOMBIES);
             } else if (gameManager.gameData.totalZombieKill >= 900) {
-                playServiceCon.reportAchievement("achievement_900_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_900_ZOMBIES);
             } else if (gameManager.gameData.totalZombieKill >= 500) {
-                playServiceCon.reportAchievement("achievement_500_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_500_ZOMBIES);
             } else if (gameManager.gameData.totalZombieKill >= 300) {
-                playServiceCon.reportAchievement("achievement_300_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_300_ZOMBIES);
             } else if (gameManager.gameData.totalZombieKill >= 100) {
-                playServiceCon.reportAchievement("achievement_100_zombies");
+                playServiceCon.reportAchievement(Constants.KILL_100_ZOMBIES);
             }
             // certain level
             if (gameManager.gameData.nextLevel == 11) {
-                playServiceCon.reportAchievement("achievement_swamp");
+                playServiceCon.reportAchievement(Constants.REACH_SWAMP);
             }
             if (gameManager.gameData.nextLevel == 21) {
-                playServiceCon.reportAchievement("achievement_city");
+                playServiceCon.reportAchievement(Constants.REACH_CITY);
             }
             if (gameManager.gameData.nextLevel == 31) {
-                playServiceCon.reportAchievement("achievement_desert");
+                playServiceCon.reportAchievement(Constants.REACH_DESERT);
             }
             if (gameManager.gameData.nextLevel == 41) {
-                playServiceCon.reportAchievement("achievement_rural_area");
+                playServiceCon.reportAchievement(Constants.REACH_RURAL);
             }
             if (gameManager.gameData.nextLevel == 51) {
-                playServiceCon.reportAchievement("achievement_cemetery");
+                playServiceCon.reportAchievement(Constants.REACH_CEMETERY);
             }
         } else {
             gameManager.stageMode = GameManager.StageMode.failScore;
@@ -956,20 +956,19 @@ public class GUIControl_Main : MonoBehaviour {
             itemPriceIcon.enabled = true;
         }
         itemPriceIcon.sprite = Resources.Load<Sprite>(Constants.IMAGES_FOLDER + "icon_gem");
-        // This is a fixed exchange of 10 gems for 8000 coins. CoinsBuyButtonAction uses the same
-        // literals, so both places must change together.
-        itemPrice.text = 10.ToString();
+        // This is a fixed exchange of 10 gems for 8000 coins.
+        itemPrice.text = Constants.COIN_GEM_PRICE.ToString();
     }
 
     private void CoinsBuyButtonAction() {
         //Scanty check
-        if (10 > gameManager.gameData.jewel) {
+        if (Constants.COIN_GEM_PRICE > gameManager.gameData.jewel) {
             ScantyPanelAction(Constants.COINS);
         } else {
             //Buy & upgrade
             soundManager.BuySound();
-            gameManager.UpdateItemCoins(8000);
-            gameManager.UpdateItemGems(-10);
+            gameManager.UpdateItemCoins(Constants.COIN_BOUGHT_BY_10GEMS);
+            gameManager.UpdateItemGems(-Constants.COIN_GEM_PRICE);
 
             //Info text update
             currentCoins.text = gameManager.gameData.coins.ToString();
@@ -1188,7 +1187,7 @@ public class GUIControl_Main : MonoBehaviour {
             gameManager.DailyAdsWatchTimeSave();
             dailyFreeGemsAds.gameObject.SetActive(false);
             // The daily ad reward is a fixed 2 gems.
-            gameManager.UpdateItemGems(2);
+            gameManager.UpdateItemGems(Constants.NUM_DAILY_FREE_GEMS);
             currentGems.text = gameManager.gameData.jewel.ToString();
             // The confirmation popup opens only after gems are credited and the label is
             // refreshed.

@@ -419,7 +419,7 @@ public class GameManager : MonoBehaviour
     IEnumerator CutSceneLoad(string sceneName)
     {
         Application.LoadLevel(Constants.LOADING_SCENE);
-        yield return new WaitForSeconds(1f);
+        yield return new WaitForSeconds(Constants.CUTSCENE_DURATION);
         Application.LoadLevel(sceneName);
     }
 

@@ -20,7 +20,7 @@ public class PlayServiceCon : MonoBehaviour
 	public void submitScore()
 	{
 		
-		GooglePlayManager.instance.SubmitScore ("leaderboard_total_score", gameManager.gameData.totalScore);
+		GooglePlayManager.instance.SubmitScore (Constants.LEADERBOARD_NAME, gameManager.gameData.totalScore);
 
 	}
 
@@ -28,7 +28,7 @@ public class PlayServiceCon : MonoBehaviour
 	
 	private void ResetBoard() 
 	{	
-		GooglePlayManager.instance.ResetLeaderBoard("YOUR_LEADERBOARD_ID");
+		GooglePlayManager.instance.ResetLeaderBoard(Constants.LEADERBOARD_ID);
 	}
 
 
